@@ -1,0 +1,8 @@
+namespace RalleRo
+{
+    public enum FadeAction
+    {
+        AutoClose,
+        BlackNow
+    }
+}
