@@ -76,7 +76,8 @@ namespace RalleRo
             }
             t1.Interval = 10;
             t1.Tick += new EventHandler(fadeIn);
-            if (m_act != FadeAction.BlackNow)
+            // A fade-out started before the form was shown goes on instead of a fade-in.
+            if (m_act != FadeAction.BlackNow && !t2.Enabled)
                 t1.Start();
             t2.Interval = 10; //set the properties for fade out.
             t2.Tick += new EventHandler(fadeOut);

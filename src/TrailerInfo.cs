@@ -27,8 +27,8 @@ namespace RalleRo
         public char[] delete_words_trim = { '(', ')' };
 
         /// <summary>
-        /// The base gets the larger of the two timeouts. Line 179 sets the same value again, or the
-        /// trailer duration when ac_to is 0.
+        /// The base gets the larger of the two timeouts. The end of the constructor sets the same
+        /// value again, or the trailer duration when ac_to is 0.
         /// </summary>
         public TrailerInfo(FadeAction act, int ac_to, int min_ac_to, string json_string) : base(act, Math.Max(min_ac_to, ac_to))
         {
@@ -48,11 +48,19 @@ namespace RalleRo
 
                 }
             }
-            dynamic obj = JsonConvert.DeserializeObject(json_string);
+            dynamic obj = null;
+            try
+            {
+                obj = JsonConvert.DeserializeObject(json_string);
+            }
+            catch
+            {
+
+            }
             // The payload must be a JSON array of at least five items: trailer count, total
-            // trailer seconds, show name, trailer array and an integer flag. Anything else fades
-            // the form out at once, with no labels built.
-            if (obj.GetType() != typeof(JArray) || obj.Count < 5)
+            // trailer seconds, show name, trailer array and an integer flag. Anything else, also
+            // text that is not JSON or is empty, fades the form out at once, with no labels built.
+            if (obj == null || obj.GetType() != typeof(JArray) || obj.Count < 5)
             {
                 startFadeOut();
                 return;
@@ -90,13 +98,21 @@ namespace RalleRo
                 return;
             }
             string trailerList = "";
-            // Each trailer entry is read as [name, seconds]. A malformed entry throws here,
-            // because this loop is not wrapped in a try.
-            foreach (dynamic trl in trailers)
+            // Each trailer entry is read as [name, seconds]. A malformed entry fades out like the
+            // other bad fields.
+            try
             {
-                string trlNm = (string)trl[0];
-                int trlSec = (int)trl[1];
-                trailerList += trlPrettyfy(trlNm) + " " + secondsTommss(trlSec) + Environment.NewLine;
+                foreach (dynamic trl in trailers)
+                {
+                    string trlNm = (string)trl[0];
+                    int trlSec = (int)trl[1];
+                    trailerList += trlPrettyfy(trlNm) + " " + secondsTommss(trlSec) + Environment.NewLine;
+                }
+            }
+            catch
+            {
+                startFadeOut();
+                return;
             }
             // Double buffering reduces flicker when the transparent labels are repainted over the
             // zoomed background.
@@ -252,7 +268,7 @@ namespace RalleRo
                 }
             }
             // Removes a trailing version tag of one or two digits. For example, "Show - v2"
-            // becomes "Show - " and then "Show" after the trim at line 228.
+            // becomes "Show - " and then "Show" after the trim below.
             Match matchSPLVersion = Regex.Match(ret, @"(v[0-9]{1,2})$");            
             if (matchSPLVersion.Success)
             {

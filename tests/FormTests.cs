@@ -109,10 +109,14 @@ namespace RalleRo.Tests
             form.Dispose();
         }
 
-        [Fact]
-        public void TrailerInfoWithABadPayloadFadesOutWithNoLabels()
+        [Theory]
+        [InlineData("[2, 300, \"Show\", [], \"flag\"]")]
+        [InlineData("not json")]
+        [InlineData("")]
+        [InlineData("[1, 60, \"Show\", [[\"A\", \"long\"]], 0]")]
+        public void TrailerInfoWithABadPayloadFadesOutWithNoLabels(string payload)
         {
-            TrailerInfo form = new TrailerInfo(FadeAction.BlackNow, 5, 1, "[2, 300, \"Show\", [], \"flag\"]");
+            TrailerInfo form = new TrailerInfo(FadeAction.AutoClose, 5, 1, payload);
 
             Assert.Empty(form.Controls);
             Assert.True(Forms.ClosesWithin(form, 3));
