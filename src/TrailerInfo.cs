@@ -344,10 +344,18 @@ namespace RalleRo
 
         private char[] deserializeChars(string str)
         {
-            dynamic obj = JsonConvert.DeserializeObject(str);
-            // A value that is not a JSON array leaves the current setting unchanged, because the
-            // caller keeps its default on null.
-            if (obj.GetType() != typeof(JArray))
+            dynamic obj = null;
+            try
+            {
+                obj = JsonConvert.DeserializeObject(str);
+            }
+            catch
+            {
+
+            }
+            // A value that is not a JSON array, also one that is not JSON or is empty, leaves the
+            // current setting unchanged, because the caller keeps its default on null.
+            if (obj == null || obj.GetType() != typeof(JArray))
             {
                 return null;
             }
@@ -364,8 +372,16 @@ namespace RalleRo
 
         private List<string> deserializeList(string str)
         {
-            dynamic obj = JsonConvert.DeserializeObject(str);
-            if (obj.GetType() != typeof(JArray))
+            dynamic obj = null;
+            try
+            {
+                obj = JsonConvert.DeserializeObject(str);
+            }
+            catch
+            {
+
+            }
+            if (obj == null || obj.GetType() != typeof(JArray))
             {
                 return null;
             }

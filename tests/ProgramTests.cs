@@ -65,7 +65,9 @@ namespace RalleRo.Tests
                 "trailer_string = {0} trailers, {1}, film at {2}",
                 "trailer_string_ifzero = {0} trailers, film at {1}",
                 "time_format = HH.mm",
+                "trim_characters = -",
                 "trim_characters = [\" \", \"*\"]",
+                "delete_words =",
                 "delete_words = [\"OV\"]",
                 "delete_words_trim = [\"[\", \"]\"]"
             });
