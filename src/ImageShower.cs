@@ -14,8 +14,9 @@ namespace RalleRo
             // A missing file leaves the plain black background of the base form.
             if (System.IO.File.Exists(image_file))
             {
-                // Image.FromFile keeps the file locked while the image is in use.
+                // Image.FromFile keeps the file locked until the image is disposed with the form.
                 BackgroundImage = Image.FromFile(image_file);
+                Disposed += (sender, e) => BackgroundImage.Dispose();
             }
         }
     

@@ -42,6 +42,7 @@ namespace RalleRo
                 try
                 {
                     bck_image_ovr = new Bitmap(pth);
+                    Disposed += (sender, e) => bck_image_ovr.Dispose();
                 }
                 catch
                 {
@@ -256,14 +257,13 @@ namespace RalleRo
         private string SPLNamePublic(string splname)
         {
             string ret = splname;
-            // Matching is done on the uppercased name but Replace works on the original case, so
-            // delete_words only remove text whose case matches the entry exactly.
+            // Matching is done on the uppercased name, and the word is removed in any case.
             string splnameUp = ret.ToUpper();
             foreach (string w in delete_words)
             {
                 if (splnameUp.Contains(w))
                 {
-                    ret = ret.Replace(w, "");
+                    ret = Regex.Replace(ret, Regex.Escape(w), "", RegexOptions.IgnoreCase);
                     ret = ret.Trim(delete_words_trim);
                 }
             }
