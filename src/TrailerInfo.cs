@@ -73,7 +73,7 @@ namespace RalleRo
             {
                 trlCount = (int)obj[0];
                 trlDur = (int)obj[1];
-                splName = (string)obj[2];
+                splName = (string)obj[2] ?? throw new ArgumentNullException();
                 // The fifth item is cast only so that a non-integer flag fails validation and
                 // fades out like the other bad fields.
                 int showFlag = (int)obj[4];
