@@ -7,9 +7,9 @@ namespace RalleRo
     public class FadingForm : Form
     {
         FadeAction m_act;
-        System.Windows.Forms.Timer t1 = new System.Windows.Forms.Timer();
-        System.Windows.Forms.Timer t2 = new System.Windows.Forms.Timer();
-        public System.Windows.Forms.Timer t3 = new System.Windows.Forms.Timer();
+        Timer fadeInTimer = new Timer();
+        Timer fadeOutTimer = new Timer();
+        public Timer autoCloseTimer = new Timer();
 
         public FadingForm(FadeAction act, int autoclosetimeout = 2)
         {
@@ -45,20 +45,20 @@ namespace RalleRo
             
             this.Size = new Size(scrW, scrH);
 
-            t3.Tick += new EventHandler(T3_Tick);
+            autoCloseTimer.Tick += new EventHandler(AutoCloseTimer_Tick);
             if (act == FadeAction.AutoClose)
             {
                 // Seconds to milliseconds, e.g. the default 2 gives 2000 ms before the fade-out
                 // starts.
-                t3.Interval = autoclosetimeout * 1000;
-                t3.Start();
+                autoCloseTimer.Interval = autoclosetimeout * 1000;
+                autoCloseTimer.Start();
             }
         }
 
-        private void T3_Tick(object sender, EventArgs e)
+        private void AutoCloseTimer_Tick(object sender, EventArgs e)
         {
             // Stopped first so the fade-out starts only once per timeout.
-            t3.Stop();
+            autoCloseTimer.Stop();
             startFadeOut();
         }
 
@@ -74,23 +74,23 @@ namespace RalleRo
             {
                 this.Opacity = 0.0;
             }
-            t1.Interval = 10;
-            t1.Tick += new EventHandler(fadeIn);
+            fadeInTimer.Interval = 10;
+            fadeInTimer.Tick += new EventHandler(fadeIn);
             // A fade-out started before the form was shown goes on instead of a fade-in.
-            if (m_act != FadeAction.BlackNow && !t2.Enabled)
-                t1.Start();
-            t2.Interval = 10; //set the properties for fade out.
-            t2.Tick += new EventHandler(fadeOut);
+            if (m_act != FadeAction.BlackNow && !fadeOutTimer.Enabled)
+                fadeInTimer.Start();
+            fadeOutTimer.Interval = 10; //set the properties for fade out.
+            fadeOutTimer.Tick += new EventHandler(fadeOut);
         }
 
         private void fadeIn(object sender, EventArgs e)
         {
             // Stopping the fade-out here keeps both timers from stepping opacity against each
             // other.
-            t2.Stop();
+            fadeOutTimer.Stop();
             if (Opacity >= 1)
             {
-                t1.Stop();
+                fadeInTimer.Stop();
             }
             else
             {
@@ -107,17 +107,17 @@ namespace RalleRo
         public bool startFadeOut()
         {
             // Stops any fade-in in progress so the fade-out starts from the current opacity.
-            t1.Stop();
-            t2.Start();
+            fadeInTimer.Stop();
+            fadeOutTimer.Start();
             return true;
         }
 
         private void fadeOut(object sender, EventArgs e)
         {
-            t1.Stop();
+            fadeInTimer.Stop();
             if (this.Opacity <= 0.0)
             {
-                t2.Stop();
+                fadeOutTimer.Stop();
                 // Closing triggers FormClosed, which disposes the form, so it cannot be shown
                 // again.
                 this.Close();

@@ -214,8 +214,8 @@ namespace RalleRo
                 // than min_ac_to. For example, min 30 and 300 trailer seconds give 300.
                 ac_to = Math.Max(min_ac_to, trlDur);
             }
-            t3.Interval = Math.Max(min_ac_to,ac_to) * 1000;
-            t3.Start();
+            autoCloseTimer.Interval = Math.Max(min_ac_to,ac_to) * 1000;
+            autoCloseTimer.Start();
             clock_timer.Start();
         }
 

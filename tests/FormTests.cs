@@ -105,7 +105,7 @@ namespace RalleRo.Tests
         {
             TrailerInfo form = new TrailerInfo(FadeAction.AutoClose, timeout, minimum, "[1, " + trailerSeconds + ", \"Show\", [[\"A\", 1]], 0]");
 
-            Assert.Equal(closesAfter * 1000, form.t3.Interval);
+            Assert.Equal(closesAfter * 1000, form.autoCloseTimer.Interval);
             form.Dispose();
         }
 
