@@ -15,7 +15,7 @@ namespace RalleRo
         {
             this.SetStyle(ControlStyles.DoubleBuffer, true);
             m_act = act;
-            Load += new EventHandler(Form1_Load);
+            Load += new EventHandler(FadingForm_Load);
             FormClosed += new FormClosedEventHandler(FadingForm_FormClosed);
             this.BackColor = Color.Black;
             FormBorderStyle = FormBorderStyle.None;
@@ -67,7 +67,7 @@ namespace RalleRo
             Dispose();
         }
 
-        private void Form1_Load(System.Object sender, System.EventArgs e)
+        private void FadingForm_Load(object sender, EventArgs e)
         {
             // BlackNow skips the fade-in and appears at full opacity at once.
             if (m_act != FadeAction.BlackNow)
