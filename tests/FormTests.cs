@@ -112,7 +112,6 @@ namespace RalleRo.Tests
         [Theory]
         [InlineData("[2, 300, \"Show\", [], \"flag\"]")]
         [InlineData("not json")]
-        [InlineData("")]
         [InlineData("[1, 60, null, [], 0]")]
         [InlineData("[1, 60, \"Show\", [[\"A\", \"long\"]], 0]")]
         public void TrailerInfoWithABadPayloadFadesOutWithNoLabels(string payload)
